@@ -11,7 +11,8 @@ internal class SplashForm : Form {
 
     public SplashForm() {
         Text = "Voxa Pixel";
-        FormBorderStyle = FormBorderStyle.FixedToolWindow;
+        FormBorderStyle = FormBorderStyle.FixedSingle;
+        ControlBox = false;
         StartPosition = FormStartPosition.CenterScreen;
         ClientSize = new Size(420, 70);
         status.Text = "Voxa Pixel: Установка и распаковка...";
