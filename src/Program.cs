@@ -35,8 +35,8 @@ internal static class Program {
             if (!string.IsNullOrEmpty(desk) && Directory.Exists(desk)) desktops.Add(desk);
             string home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
             if (!string.IsNullOrEmpty(home)) {
-                string od = Path.Combine(home, "OneDrive", "Desktop");
-                if (Directory.Exists(od) && !desktops.Contains(od)) desktops.Add(od);
+                string oneDriveDesktop = Path.Combine(home, "OneDrive", "Desktop");
+                if (Directory.Exists(oneDriveDesktop) && !desktops.Contains(oneDriveDesktop)) desktops.Add(oneDriveDesktop);
             }
 
             Type shellType = Type.GetTypeFromProgID("WScript.Shell");
@@ -44,9 +44,9 @@ internal static class Program {
             object shell = Activator.CreateInstance(shellType);
             foreach (string d in desktops) {
                 try {
-                    string sc = Path.Combine(d, "Voxa Pixel.lnk");
+                    string shortcutPath = Path.Combine(d, "Voxa Pixel.lnk");
                     object shortcut = shellType.InvokeMember("CreateShortcut",
-                        BindingFlags.InvokeMethod, null, shell, new object[]{sc});
+                        BindingFlags.InvokeMethod, null, shell, new object[]{shortcutPath});
                     Type t = shortcut.GetType();
                     t.InvokeMember("TargetPath", BindingFlags.SetProperty, null, shortcut, new object[]{exePath});
                     t.InvokeMember("WorkingDirectory", BindingFlags.SetProperty, null, shortcut, new object[]{appDir});
@@ -78,10 +78,10 @@ internal static class Program {
                 "donatex_token.txt",
                 "donationalerts_token.txt"
             };
-            foreach (string ff in obsolete) {
-                string fp = Path.Combine(targetDir, ff);
-                if (File.Exists(fp)) {
-                    try { File.Delete(fp); } catch {}
+            foreach (string fileName in obsolete) {
+                string filePath = Path.Combine(targetDir, fileName);
+                if (File.Exists(filePath)) {
+                    try { File.Delete(filePath); } catch {}
                 }
             }
         } catch {}
@@ -157,13 +157,13 @@ internal static class Program {
         // Авто-обновление: при флаге --apply-update ждём выхода процесса,
         // указанного в --wait-pid, прежде чем продолжить.
         bool applyUpdateRequested = false;
-        if (args != null) foreach (string _a in args) if (_a == "--apply-update") applyUpdateRequested = true;
+        if (args != null) foreach (string a in args) if (a == "--apply-update") applyUpdateRequested = true;
 
         if (applyUpdateRequested && args != null) {
-            for (int _i = 0; _i + 1 < args.Length; _i++) {
-                int _parentPid;
-                if (args[_i] == "--wait-pid" && int.TryParse(args[_i + 1], out _parentPid)) {
-                    try { using (var _proc = Process.GetProcessById(_parentPid)) { if (!_proc.WaitForExit(15000)) return 1; } }
+            for (int i = 0; i + 1 < args.Length; i++) {
+                int parentPid;
+                if (args[i] == "--wait-pid" && int.TryParse(args[i + 1], out parentPid)) {
+                    try { using (var parent = Process.GetProcessById(parentPid)) { if (!parent.WaitForExit(15000)) return 1; } }
                     catch (ArgumentException) {}
                 }
             }
@@ -172,7 +172,7 @@ internal static class Program {
         bool isFirstInstance = false;
         Mutex singleInstanceMutex = null;
         try { singleInstanceMutex = new Mutex(true, "VoxaPixel_Main_Mutex", out isFirstInstance); if (!isFirstInstance && applyUpdateRequested) { try { isFirstInstance = singleInstanceMutex.WaitOne(5000, false); } catch (AbandonedMutexException) { isFirstInstance = true; } } } catch { isFirstInstance = true; }
-        if (!isFirstInstance) { EnumWindows(delegate(IntPtr hWnd, IntPtr lParam) { var sb = new System.Text.StringBuilder(256); GetWindowText(hWnd, sb, 256); string tt = sb.ToString(); if (tt == "Voxa Pixel" || tt.StartsWith("Voxa Pixel (DEBUG)")) { if (IsWindowVisible(hWnd)) { ShowWindowAsync(hWnd, 9); SetForegroundWindow(hWnd); return false; } } return true; }, IntPtr.Zero); return 0; }
+        if (!isFirstInstance) { EnumWindows(delegate(IntPtr hWnd, IntPtr lParam) { var sb = new System.Text.StringBuilder(256); GetWindowText(hWnd, sb, 256); string title = sb.ToString(); if (title == "Voxa Pixel" || title.StartsWith("Voxa Pixel (DEBUG)")) { if (IsWindowVisible(hWnd)) { ShowWindowAsync(hWnd, 9); SetForegroundWindow(hWnd); return false; } } return true; }, IntPtr.Zero); return 0; }
 
         try {
 
@@ -184,10 +184,10 @@ internal static class Program {
                 using (FileStream fs = File.Open(selfPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)) {
                     if (fs.Length >= 12) {
                         fs.Seek(-12, SeekOrigin.End);
-                        byte[] te = new byte[12];
-                        fs.Read(te, 0, 12);
-                        zipLen = BitConverter.ToInt64(te, 0);
-                        uint marker = BitConverter.ToUInt32(te, 8);
+                        byte[] trailer = new byte[12];
+                        fs.Read(trailer, 0, 12);
+                        zipLen = BitConverter.ToInt64(trailer, 0);
+                        uint marker = BitConverter.ToUInt32(trailer, 8);
                         if (marker == 1448629059u || marker == 1515734611u) {
                             if (zipLen > 0 && fs.Length >= zipLen + 12) {
                                 hasEmbedded = true;
@@ -286,10 +286,10 @@ internal static class Program {
                 if (!hasDriverArg) { if (argsSb.Length > 0) argsSb.Append(" "); argsSb.Append(defaultDriverArg); }
 
                 if (args != null && args.Length > 0) {
-                    for (int _i = 0; _i < args.Length; _i++) {
-                        string a = args[_i];
+                    for (int i = 0; i < args.Length; i++) {
+                        string a = args[i];
                         if (a == "--apply-update") continue;
-                        if (a == "--wait-pid") { _i++; continue; }
+                        if (a == "--wait-pid") { i++; continue; }
                         if (argsSb.Length > 0) argsSb.Append(" ");
                         if (a.Contains(" ") && !a.StartsWith("\"")) argsSb.Append("\"").Append(a).Append("\"");
                         else argsSb.Append(a);
