@@ -11,8 +11,6 @@ using System.Security.Cryptography;
 
 internal static class Program {
     private delegate bool EnumWindowsProc(IntPtr hWnd, IntPtr lParam);
-    private static EnumWindowsProc enumWindowsCallback;
-
 
     [DllImport("user32.dll", SetLastError=true, CharSet=CharSet.Auto)]
     static extern bool SetWindowText(IntPtr hWnd, string lpString);
@@ -220,7 +218,7 @@ internal static class Program {
 
                         using (FileStream selfFs = File.Open(selfPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)) {
                             long baseOffset = selfFs.Length - 12 - zipLen;
-                            using (Stream zipStream = isEncrypted ? (Stream)new DecryptedSubStream(selfFs, baseOffset, zipLen) : (Stream)new SubStream(selfFs, baseOffset, zipLen))
+                            using (Stream zipStream = isEncrypted ? new DecryptedSubStream(selfFs, baseOffset, zipLen) : new SubStream(selfFs, baseOffset, zipLen))
                             using (ZipArchive archive = new ZipArchive(zipStream, ZipArchiveMode.Read)) {
                                 int total = archive.Entries.Count;
                                 int count = 0;
